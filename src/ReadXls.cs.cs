@@ -1226,7 +1226,7 @@ namespace NorroLix
                 cmd.Parameters.Add("@p_Tien_Cash", SqlDbType.Float).Value = 0;
                 cmd.Parameters.Add("@p_Han_Tt", SqlDbType.Float).Value = 0;
 
-                cmd.Parameters.Add("@p_Ngay_Ct0", SqlDbType.DateTime).Value = FlatDate.ConvertToDate(dm.Ngay_Ct);
+                cmd.Parameters.Add("@p_Ngay_Ct0", SqlDbType.DateTime).Value = FlatDate.ConvertToDate(dm.Ngay_Ct0);
                 cmd.Parameters.Add("@p_So_Ct0", SqlDbType.VarChar, 10).Value = ConvertFont.UtoTcvn(dm.So_Ct0);
                 cmd.Parameters.Add("@p_So_Seri0", SqlDbType.VarChar, 10).Value = (dm.So_Seri0 == null) ? "" : dm.So_Seri0;
                 cmd.Parameters.Add("@p_Confirmed", SqlDbType.Bit).Value = 1;
