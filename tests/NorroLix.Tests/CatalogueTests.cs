@@ -29,6 +29,19 @@ namespace NorroLix.Tests
         }
 
         [Fact]
+        public void DmDt_reads_an_xls_workbook()
+        {
+            string file = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "DmDt.xls");
+
+            Assert.Equal("0", ReadXls.DmDt(file, Db.Conn));
+
+            var row = Db.Row("SELECT * FROM DmDt");
+            Assert.Equal("C\u00ABng ty B\u00B6o Th\u00BEng", row["Ten_Dt"]);
+            Assert.Equal("", row["Phone"]);
+            Assert.Equal(45.0, row["Han_Tt"]);
+        }
+
+        [Fact]
         public void DmVt_saves_items_and_files_an_item_without_group_under_001()
         {
             string file = Sheet.Xlsx(new[] { "Ma_Vt", "Ten_Vt", "Dvt", "He_So1", "Tk_Vt", "Tk_Gv", "Ma_Nh_Vt" },
