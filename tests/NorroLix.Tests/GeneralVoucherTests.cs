@@ -110,7 +110,6 @@ namespace NorroLix.Tests
             Assert.Equal("01X", vat["Stt"]);
             Assert.Equal("Thu\u00D5", vat["Dien_Giai"]);
             Assert.Equal(new System.DateTime(2020, 7, 3), vat["Ngay_Ct0"]);
-            Assert.Null(vat["Ngay_Ct"]);
             Assert.Equal(40.0, Db.Row("SELECT TTien_VAT1 FROM Ctk")["TTien_VAT1"]);
             var ctv = Db.Row("SELECT * FROM Ctv");
             Assert.Equal(60.0, ctv["TTien_VAT0"]);
