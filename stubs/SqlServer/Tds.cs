@@ -9,8 +9,8 @@ namespace SqlServerStandIn;
 /// <summary>The TYPE_INFO of a parameter or a column.</summary>
 sealed class TdsType
 {
-    public const byte IntN = 0x26, BitN = 0x68, FloatN = 0x6D, DateTimeN = 0x6F, GuidN = 0x24;
-    public const byte VarChar = 0xA7, Char = 0xAF, NVarChar = 0xE7, NChar = 0xEF, VarBinary = 0xA5, Binary = 0xAD;
+    public const byte IntN = 0x26, BitN = 0x68, FloatN = 0x6D, DateTimeN = 0x6F;
+    public const byte VarChar = 0xA7, Char = 0xAF, NVarChar = 0xE7, NChar = 0xEF;
     // SQL_Latin1_General_CP1_CI_AS: VarChar values travel in code page 1252.
     public static readonly byte[] Latin1Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
     static readonly Encoding CodePage1252 = Encoding.GetEncoding(1252);
@@ -20,8 +20,7 @@ sealed class TdsType
     public int MaxLength;
     public byte[] Collation;
 
-    bool HasShortLength => Type is VarChar or Char or NVarChar or NChar or VarBinary or Binary;
-    bool IsPlp => HasShortLength && MaxLength == 0xFFFF;
+    bool HasShortLength => Type is VarChar or Char or NVarChar or NChar;
 
     /// <summary>The type a result column of this .NET type is sent as.</summary>
     public static TdsType ForColumn(Type type)
@@ -36,8 +35,7 @@ sealed class TdsType
                 return new TdsType { Type = FloatN, MaxLength = 8 };
             case TypeCode.DateTime: return new TdsType { Type = DateTimeN, MaxLength = 8 };
         }
-        return type == typeof(byte[]) ? new TdsType { Type = VarBinary, MaxLength = 8000 }
-            : new TdsType { Type = NVarChar, MaxLength = 8000, Collation = Latin1Collation };
+        return new TdsType { Type = NVarChar, MaxLength = 8000, Collation = Latin1Collation };
     }
 
     public static TdsType Read(TdsReader r)
@@ -45,15 +43,12 @@ sealed class TdsType
         var t = new TdsType { Type = r.Byte() };
         switch (t.Type)
         {
-            case IntN: case BitN: case FloatN: case DateTimeN: case GuidN:
+            case IntN: case BitN: case FloatN: case DateTimeN:
                 t.MaxLength = r.Byte();
                 break;
             case VarChar: case Char: case NVarChar: case NChar:
                 t.MaxLength = r.UShort();
                 t.Collation = r.Bytes(5);
-                break;
-            case VarBinary: case Binary:
-                t.MaxLength = r.UShort();
                 break;
             default:
                 throw new NotSupportedException("TDS type 0x" + t.Type.ToString("X2") + " is not handled by the SQL Server stand-in");
@@ -74,23 +69,8 @@ sealed class TdsType
 
     public object ReadValue(TdsReader r)
     {
-        byte[] data;
-        if (IsPlp)
-        {
-            data = null;
-            if (r.Long() != -1)
-            {
-                var chunks = new MemoryStream();
-                for (int n = r.Int(); n != 0; n = r.Int())
-                    chunks.Write(r.Bytes(n));
-                data = chunks.ToArray();
-            }
-        }
-        else
-        {
-            int n = HasShortLength ? r.UShort() : r.Byte();
-            data = (HasShortLength ? n == 0xFFFF : n == 0) ? null : r.Bytes(n);
-        }
+        int n = HasShortLength ? r.UShort() : r.Byte();
+        byte[] data = (HasShortLength ? n == 0xFFFF : n == 0) ? null : r.Bytes(n);
         if (data == null)
             return DBNull.Value;
         switch (Type)
@@ -104,16 +84,12 @@ sealed class TdsType
                     _ => BitConverter.ToInt64(data)
                 };
             case BitN: return data[0] != 0;
-            case FloatN: return data.Length == 4 ? BitConverter.ToSingle(data) : BitConverter.ToDouble(data);
-            case DateTimeN:
-                return data.Length == 4
-                    ? Epoch.AddDays(BitConverter.ToUInt16(data)).AddMinutes(BitConverter.ToUInt16(data, 2))
-                    : Epoch.AddDays(BitConverter.ToInt32(data)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(data, 4) / 0.3));
-            case GuidN: return new Guid(data);
+            case FloatN: return BitConverter.ToDouble(data);
+            // Days since 1900-01-01, then three-hundredths of a second since midnight.
+            case DateTimeN: return Epoch.AddDays(BitConverter.ToInt32(data)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(data, 4) / 0.3));
             case VarChar: case Char: return CodePage1252.GetString(data);
-            case NVarChar: case NChar: return Encoding.Unicode.GetString(data);
         }
-        return data;
+        return Encoding.Unicode.GetString(data);
     }
 
     public void WriteValue(TdsWriter w, object value)
@@ -128,42 +104,21 @@ sealed class TdsType
                     data = BitConverter.GetBytes(v).AsSpan(0, MaxLength).ToArray();
                     break;
                 case BitN: data = new[] { (byte)(Convert.ToBoolean(value) ? 1 : 0) }; break;
-                case FloatN:
-                    data = MaxLength == 4 ? BitConverter.GetBytes(Convert.ToSingle(value)) : BitConverter.GetBytes(Convert.ToDouble(value));
-                    break;
+                case FloatN: data = BitConverter.GetBytes(Convert.ToDouble(value)); break;
                 case DateTimeN:
                     DateTime d = Convert.ToDateTime(value);
-                    data = MaxLength == 4
-                        ? BitConverter.GetBytes((ushort)(d - Epoch).Days).Concat(BitConverter.GetBytes((ushort)d.TimeOfDay.TotalMinutes)).ToArray()
-                        : BitConverter.GetBytes((d.Date - Epoch).Days).Concat(BitConverter.GetBytes((uint)Math.Round(d.TimeOfDay.TotalMilliseconds * 0.3))).ToArray();
+                    data = BitConverter.GetBytes((d.Date - Epoch).Days).Concat(BitConverter.GetBytes((uint)Math.Round(d.TimeOfDay.TotalMilliseconds * 0.3))).ToArray();
                     break;
-                case GuidN: data = ((Guid)value).ToByteArray(); break;
                 case VarChar: case Char: data = CodePage1252.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture)); break;
-                case NVarChar: case NChar: data = Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture)); break;
-                default: data = (byte[])value; break;
+                default: data = Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture)); break;
             }
         }
-        if (IsPlp)
-        {
-            w.Long(data == null ? -1 : data.Length);
-            if (data == null)
-                return;
-            if (data.Length > 0)
-            {
-                w.Int(data.Length);
-                w.Bytes(data);
-            }
-            w.Int(0);
-        }
+        if (HasShortLength)
+            w.UShort(data == null ? 0xFFFF : data.Length);
         else
-        {
-            if (HasShortLength)
-                w.UShort(data == null ? 0xFFFF : data.Length);
-            else
-                w.Byte(data == null ? 0 : data.Length);
-            if (data != null)
-                w.Bytes(data);
-        }
+            w.Byte(data == null ? 0 : data.Length);
+        if (data != null)
+            w.Bytes(data);
     }
 }
 
@@ -183,7 +138,6 @@ sealed class TdsReader
     public byte Byte() => data[Pos++];
     public ushort UShort() { var v = BinaryPrimitives.ReadUInt16LittleEndian(data.AsSpan(Pos)); Pos += 2; return v; }
     public int Int() { var v = BinaryPrimitives.ReadInt32LittleEndian(data.AsSpan(Pos)); Pos += 4; return v; }
-    public long Long() { var v = BinaryPrimitives.ReadInt64LittleEndian(data.AsSpan(Pos)); Pos += 8; return v; }
     public byte[] Bytes(int n) { var v = data.AsSpan(Pos, n).ToArray(); Pos += n; return v; }
     public string Unicode(int chars) => Encoding.Unicode.GetString(Bytes(chars * 2));
     public string Rest() => Encoding.Unicode.GetString(Bytes(data.Length - Pos));
