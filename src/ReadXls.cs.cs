@@ -117,10 +117,10 @@ namespace NorroLix
                     }
                     foreach (var row in CtVlist)
                     {
-                        // Lines are matched on the first two characters of their code, because the
+                        // Lines are matched on the full code of the header's group, because the
                         // header's Ma_Ct has been cut to two characters.
                         var CtVlist0 = from a in Ctv
-                                        where a.Ma_Ct.Substring(0, 2) == row.Ma_Ct && a.Ngay_Ct == row.Ngay_Ct & a.So_Ct == row.So_Ct
+                                        where a.Ma_Ct == groups[CtVlist.IndexOf(row)].Ma_Ct && a.Ngay_Ct == row.Ngay_Ct & a.So_Ct == row.So_Ct
                                         select new
                                         {
                                             // This query is deferred, so a new line number is

@@ -112,20 +112,21 @@ namespace NorroLix.Tests
             string file = Sheet.Xlsx(Headers,
                 new object[] { "PXT", "07/03/2020", "PX01", null, "Xuất", "621", "VT01", "152", null, "K1", 1, 100, 100 },
                 new object[] { "PXT", "07/03/2020", "PX01", null, "Xuất", "621", "VT02", "152", null, "K1", 2, 100, 200 },
-                new object[] { "PXT", "07/04/2020", "PX01", null, "Xuất", "621", "VT01", "152", null, "K1", 3, 100, 300 });
+                new object[] { "PXT", "07/04/2020", "PX01", null, "Xuất", "621", "VT01", "152", null, "K1", 3, 100, 300 },
+                new object[] { "PXNVL", "07/04/2020", "PX01", null, "Xuất", "621", "VT02", "152", null, "K1", 4, 100, 400 });
 
             Assert.Equal("0", ReadXls.CtV("01", "ADMIN", file, Db.Conn));
 
-            var headers = Db.Rows("SELECT * FROM Ctv ORDER BY Ngay_Ct");
-            Assert.Equal(2, headers.Count);
+            var headers = Db.Rows("SELECT * FROM Ctv ORDER BY Ngay_Ct, Kieu_Ct");
+            Assert.Equal(3, headers.Count);
             Assert.Equal("PX", headers[0]["Ma_Ct"]);
             Assert.Equal("V", headers[0]["Kieu_Ct"]);
             Assert.Equal(300.0, headers[0]["TTien"]);
-            Assert.Equal(2, Db.Rows("SELECT * FROM Ctv0 WHERE Stt = '" + headers[0]["Stt"] + "'").Count);
+            Assert.Equal(new[] { 2, 1, 1 }, headers.Select(h => Db.Rows("SELECT * FROM Ctv0 WHERE Stt = '" + h["Stt"] + "'").Count));
             Assert.Empty(Db.Rows("SELECT * FROM CtVAT"));
             Assert.Null(headers[0]["TTien_VAT0"]);
 
-            var issue = Db.Rows("SELECT * FROM SoCai WHERE Stt = '" + headers[1]["Stt"] + "'");
+            var issue = Db.Rows("SELECT * FROM SoCai WHERE Stt = '" + headers[2]["Stt"] + "'");
             Assert.Contains(issue, r => (string)r["Tk"] == "621" && (string)r["Tk_Du"] == "152" && (double)r["Ps_No"] == 300);
             Assert.Contains(issue, r => (string)r["Tk"] == "152" && (double)r["Ps_Co"] == 300);
         }
