@@ -10,7 +10,7 @@ namespace NorroLix
     {
         public static string Cong_Stt(string Ma_DvCs, string Connect)
         {
-            SqlConnection SqlCon = new SqlConnection(Connect);
+            using SqlConnection SqlCon = new SqlConnection(Connect);
 
             SqlCommand cmd = new SqlCommand("Cong_So_Tt", SqlCon);
 

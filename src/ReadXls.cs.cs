@@ -267,7 +267,7 @@ namespace NorroLix
         public static string TkVt_Get(string t, string Ma_Vt, string connecString)
         {
             string result = "";
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand cmd = new SqlCommand("Select Tk_Vt,Tk_Gv,Tk_Dt,Tk_Ck,Tk_HBTL From DmVt Where Ma_Vt = @p_Ma_Vt", conn);
             cmd.Parameters.Add("@p_Ma_Vt", SqlDbType.VarChar).Value = Ma_Vt ?? "";
             cmd.CommandType = System.Data.CommandType.Text;
@@ -569,7 +569,7 @@ namespace NorroLix
         /// </summary>
         public static void AddVAT(CtVAT dm, string connecString)
         {
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand com = new SqlCommand("CtVAT_Save", conn);
             com.CommandType = CommandType.StoredProcedure;
             com.Parameters.Add("@p_VATID", SqlDbType.BigInt).Value = 0;
@@ -614,7 +614,7 @@ namespace NorroLix
         /// </summary>
         public static void UpdateCtv(string Stt, double Tien_Vat, string connecString)
         {
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand cmd = new SqlCommand("UPDATE Ctv SET TTien_VAT0 = @p_Tien_Vat , " +
                 "TTien_VAT1 = @p_Tien_Vat WHERE Stt = @p_Stt", conn);
             cmd.Parameters.Add("@p_Tien_Vat", SqlDbType.Float).Value = Tien_Vat;
@@ -631,7 +631,7 @@ namespace NorroLix
         /// </summary>
         public static void UpdateCtk(string Stt,double Tien_Vat, string connecString)
         {
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand cmd = new SqlCommand("UPDATE Ctk SET TTien_VAT0 = @p_Tien_Vat , " +
                 "TTien_VAT1 = @p_Tien_Vat WHERE Stt = @p_Stt" , conn);
             cmd.Parameters.Add("@p_Tien_Vat", SqlDbType.Float).Value = Tien_Vat;
@@ -648,7 +648,7 @@ namespace NorroLix
         /// </summary>
         public static void UpdateSoCai(string Stt, string connecString)
         {
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand com = new SqlCommand("UpdateSoCai", conn);
             com.Parameters.Add("@p_Stt", SqlDbType.VarChar, 20).Value = Stt;
             // Khai báo kiểu khai báo là StoredProcedure: thủ tục
@@ -684,7 +684,7 @@ namespace NorroLix
         public static string Ten_Dt_Get(string Ma_Dt, string connecString)
         {
             string result = "";
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand cmd = new SqlCommand("Select Ten_Dt,Ms_Thue From DmDt Where Ma_Dt = @p_Ma_Dt", conn);
             cmd.Parameters.Add("@p_Ma_Dt", SqlDbType.VarChar).Value = Ma_Dt ?? "";
             cmd.CommandType = System.Data.CommandType.Text;
@@ -709,7 +709,7 @@ namespace NorroLix
         public static string CheckTkDt(string tk, string connecString)
         {
             string result = "K";
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand cmd = new SqlCommand("Select Tk_Dt From DmTk Where Tk = @p_Tk", conn);
             cmd.Parameters.Add("@p_Tk", SqlDbType.VarChar).Value = tk ?? "";
             cmd.CommandType = System.Data.CommandType.Text;
@@ -731,7 +731,7 @@ namespace NorroLix
         public static string CheckTkKm(string tk, string connecString)
         {
             string result = "K";
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand cmd = new SqlCommand("Select Tk_Km From DmTk Where Tk = @p_Tk", conn);
             cmd.Parameters.Add("@p_Tk", SqlDbType.VarChar).Value = tk ?? "";
             cmd.CommandType = System.Data.CommandType.Text;
@@ -753,7 +753,7 @@ namespace NorroLix
         public static string CheckTkGt(string tk, string connecString)
         {
             string result = "K";
-            SqlConnection conn = new SqlConnection(connecString);
+            using SqlConnection conn = new SqlConnection(connecString);
             SqlCommand cmd = new SqlCommand("Select Tk_Gt From DmTk Where Tk = @p_Tk", conn);
             cmd.Parameters.Add("@p_Tk", SqlDbType.VarChar).Value = tk ?? "";
             cmd.CommandType = System.Data.CommandType.Text;
@@ -896,7 +896,7 @@ namespace NorroLix
         private static void DmDt_Save(DmDt dm, string Connect)
         {
             // Tạo đối tượng SqlConnection với mỗi lần truyền vào Connectstring
-            SqlConnection conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             // Khai báo SqlCommand để gọi CSDL
             SqlCommand com = new SqlCommand("DmDt_Save", conn);
             // Khai báo kiểu khai báo là StoredProcedure: thủ tục
@@ -930,7 +930,7 @@ namespace NorroLix
         private static void DmVt_Save(DmVt dm, string Connect)
         {
             // Tạo đối tượng SqlConnection với mỗi lần truyền vào Connectstring
-            SqlConnection conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             // Khai báo SqlCommand để gọi CSDL
             SqlCommand com = new SqlCommand("DmVt_Save", conn);
             // Khai báo kiểu khai báo là StoredProcedure: thủ tục
@@ -984,7 +984,7 @@ namespace NorroLix
         private static void cdNtxt_Save(string Ma_DvCs, string Ngay,CdNtxt dm, string Connect)
         {
             // Tạo đối tượng SqlConnection với mỗi lần truyền vào Connectstring
-            SqlConnection conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             // Khai báo SqlCommand để gọi CSDL
             SqlCommand com = new SqlCommand("CdNTXT_Save", conn);
             // Khai báo kiểu khai báo là StoredProcedure: thủ tục
@@ -1015,7 +1015,7 @@ namespace NorroLix
         private static void Cdk_Save(string Ma_DvCs, Cdk dm, string Connect)
         {
             // Tạo đối tượng SqlConnection với mỗi lần truyền vào Connectstring
-            SqlConnection conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             // Khai báo SqlCommand để gọi CSDL
             SqlCommand com = new SqlCommand("Cdk_Save", conn);
             // Khai báo kiểu khai báo là StoredProcedure: thủ tục
@@ -1046,7 +1046,7 @@ namespace NorroLix
         private static void Ctk0_Save(Ctk0 dm, string Connect)
         {
             // Tạo đối tượng SqlConnection với mỗi lần truyền vào Connectstring
-            SqlConnection conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             // Khai báo SqlCommand để gọi CSDL
             SqlCommand com = new SqlCommand("Ctk0_Save", conn);
             // Khai báo kiểu khai báo là StoredProcedure: thủ tục
@@ -1075,7 +1075,7 @@ namespace NorroLix
         private static void Ctk_Save(Ctk dm, string Connect)
         {
             // Tạo đối tượng SqlConnection với mỗi lần truyền vào Connectstring
-            SqlConnection conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             // Khai báo SqlCommand để gọi CSDL
             SqlCommand com = new SqlCommand("Ctk_Save", conn);
             // Khai báo kiểu khai báo là StoredProcedure: thủ tục
@@ -1128,8 +1128,7 @@ namespace NorroLix
         }
         private static void Ctv_Save(Ctv dm, string Connect)
         {
-            SqlConnection conn;
-            conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             conn.Open();
             // A direct INSERT. The columns listed here are the ones written, and the Ctv0 rows for
             // this Stt should already exist.
@@ -1241,8 +1240,7 @@ namespace NorroLix
         }
         private static void Ctv0_Save(Ctv0 dm, string Connect)
         {
-            SqlConnection conn;
-            conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             conn.Open();
             string mCmd = "INSERT INTO Ctv0("
                                                 + "Stt0" + "," + "Stt" + "," + "Ma_Kho" + "," + "Ma_Vt" + "," + "Dvt" + "," + "He_So9" + ","
@@ -1329,7 +1327,7 @@ namespace NorroLix
          /// </summary>
          private static void UpdateSoCai(string Ct, string Stt, string Connect)
         {
-            SqlConnection conn = new SqlConnection(Connect);
+            using SqlConnection conn = new SqlConnection(Connect);
             SqlCommand com;
             if (Ct == "V")
             {
