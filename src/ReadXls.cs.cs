@@ -119,8 +119,9 @@ namespace NorroLix
                     {
                         // Lines are matched on the full code of the header's group, because the
                         // header's Ma_Ct has been cut to two characters.
+                        string Ma_Ct = groups[CtVlist.IndexOf(row)].Ma_Ct;
                         var CtVlist0 = from a in Ctv
-                                        where a.Ma_Ct == groups[CtVlist.IndexOf(row)].Ma_Ct && a.Ngay_Ct == row.Ngay_Ct & a.So_Ct == row.So_Ct
+                                        where a.Ma_Ct == Ma_Ct && a.Ngay_Ct == row.Ngay_Ct & a.So_Ct == row.So_Ct
                                         select new
                                         {
                                             // This query is deferred, so a new line number is
