@@ -33,12 +33,12 @@ namespace NorroLix
                     var book = new ExcelQueryFactory(FileName);
                     // The sheet must be named "telvimex". The whole sheet is loaded into memory once
                     // and reused by both the grouping and the per-voucher line queries.
-                    IEnumerable<CtvExcell> Ctv = from a in book.Worksheet<CtvExcell>("telvimex").ToList() select a;
+                    IEnumerable<CtvExcell> sheet = from a in book.Worksheet<CtvExcell>("telvimex").ToList() select a;
 
                     // One header is built per distinct code, date and number. Descriptive fields
                     // come from the group's first row, and goods, tax and discount amounts are
                     // summed over all rows.
-                    var groups = Ctv.GroupBy(
+                    var groups = sheet.GroupBy(
                        x => new { x.Ma_Ct, x.Ngay_Ct, x.So_Ct }).Select(g =>
                        new
                        {
@@ -120,7 +120,7 @@ namespace NorroLix
                         // Lines are matched on the full code of the header's group, because the
                         // header's Ma_Ct has been cut to two characters.
                         string Ma_Ct = groups[CtVlist.IndexOf(row)].Ma_Ct;
-                        var CtVlist0 = from a in Ctv
+                        var CtVlist0 = from a in sheet
                                         where a.Ma_Ct == Ma_Ct && a.Ngay_Ct == row.Ngay_Ct & a.So_Ct == row.So_Ct
                                         select new
                                         {
@@ -323,11 +323,11 @@ namespace NorroLix
                     FileName = file;
                     //set excell object must be excell for open that file
                     var book = new ExcelQueryFactory(FileName);
-                    IEnumerable<CtkExcell> Ctk = from a in book.Worksheet<CtkExcell>("telvimex").ToList() select a;
+                    IEnumerable<CtkExcell> sheet = from a in book.Worksheet<CtkExcell>("telvimex").ToList() select a;
 
                     // Each header gets both foreign-currency and local totals summed over its
                     // lines. Other fields come from the group's first row.
-                    var groups = Ctk.GroupBy(
+                    var groups = sheet.GroupBy(
                        x => new { x.Ma_Ct, x.Ngay_Ct, x.So_Ct }).Select(g =>
                        new
                        {
@@ -350,12 +350,12 @@ namespace NorroLix
                            Ky_Hieu = g.First().Ky_Hieu
                        }).ToList();
 
-                    List<Ctk> CtVlist = new List<Ctk>();
-                    List<Ctk0> Ctv0list = new List<Ctk0>();
+                    List<Ctk> Ctklist = new List<Ctk>();
+                    List<Ctk0> Ctk0list = new List<Ctk0>();
 
                     foreach (var product in groups)
                     {
-                        CtVlist.Add(new Ctk
+                        Ctklist.Add(new Ctk
                         {
                             Ma_DvCs = Ma_DvCs,
                             Stt = CreateStt.Cong_Stt(Ma_DvCs, connecString),
@@ -380,14 +380,14 @@ namespace NorroLix
                         });
                     }
 
-                    foreach (var row in CtVlist)
+                    foreach (var row in Ctklist)
                     {
                         // Entry numbers restart at 1 for each voucher and rise by one per debit or
                         // credit entry. Two spreadsheet lines therefore give entries 1 to 4.
                         int Stt_Nv = 1;
                         // Lines are matched to their header on the full code, date and number.
                         // These are the same keys that formed the group.
-                        var CtVlist0 = from a in Ctk
+                        var Ctklist0 = from a in sheet
                                         where a.Ma_Ct == row.Ma_Ct && a.Ngay_Ct == row.Ngay_Ct & a.So_Ct == row.So_Ct
                                         select new
                                         {
@@ -402,11 +402,11 @@ namespace NorroLix
                                             Ma_Km = a.Ma_Km
 
                                         };
-                        foreach (var row0 in CtVlist0)
+                        foreach (var row0 in Ctklist0)
                         {
                             // Each spreadsheet line becomes two entries: a debit ("N") on Tk_No
                             // and a credit ("C") on Tk_Co, both for the same amount.
-                            Ctv0list.Add(new Ctk0
+                            Ctk0list.Add(new Ctk0
                             {
                                 Stt = row0.Stt,
                                 Stt0 = CreateStt.Cong_Stt(Ma_DvCs, connecString),
@@ -421,7 +421,7 @@ namespace NorroLix
                                 Ma_Sp = CheckTkGt(row0.Tk_No, connecString) == "C" ? row0.Ma_Sp : ""
                             });
                             Stt_Nv = Stt_Nv + 1;
-                            Ctv0list.Add(new Ctk0
+                            Ctk0list.Add(new Ctk0
                             {
                                 Stt = row0.Stt,
                                 Stt0 = CreateStt.Cong_Stt(Ma_DvCs, connecString),
@@ -445,17 +445,17 @@ namespace NorroLix
                     double Thue_Vat = 0;
                     double Thue_Vat1 = 0;
                     
-                     foreach (var row0 in Ctv0list)
+                     foreach (var row0 in Ctk0list)
                     {
                        Ctk0_Save(row0, connecString);
 
                     }
-                    foreach (var row in CtVlist)
+                    foreach (var row in Ctklist)
                     {
                         Ctk_Save(row, connecString);
                         // Tax lines are picked by account text containing "33311" or "1331"
                         // anywhere, so sub-accounts such as "133111" also match.
-                        var Vat=from p in Ctv0list
+                        var Vat=from p in Ctk0list
                                 where p.Stt==row.Stt && (p.Tk.IndexOf("33311")!=-1 || p.Tk.IndexOf("1331")!=-1)
                                 select p;
                         // The tax amount is summed over all matching entries. Side and account are
@@ -469,14 +469,14 @@ namespace NorroLix
                                 No_Co1 = "N";
                                 Thue_Vat1 = Thue_Vat1 + row0.Tien;
                                 Tk_no1 = row0.Tk;
-                                Tk_co1 = AddTk_Du(Ctv0list, "C", row.Stt);
+                                Tk_co1 = AddTk_Du(Ctk0list, "C", row.Stt);
                             }
                             else
                             {
                                 No_Co1 = "C";
                                 Thue_Vat1 = Thue_Vat1 + row0.Tien;
                                 Tk_no1 = row0.Tk;
-                                Tk_co1 = AddTk_Du(Ctv0list, "N", row.Stt);
+                                Tk_co1 = AddTk_Du(Ctk0list, "N", row.Stt);
                             }
                         }
                         // The taxable base is the sum of the other entries on the same side as the
@@ -486,7 +486,7 @@ namespace NorroLix
                         // 1,000,000.
                         if (No_Co1 != "")
                         {
-                            var Vat1 = from p in Ctv0list
+                            var Vat1 = from p in Ctk0list
                                        where p.Stt == row.Stt
                                        select p;
                             foreach (var row1 in Vat1)
