@@ -70,49 +70,49 @@ namespace NorroLix
                     List<Ctv> CtVlist = new List<Ctv>();
                     List<Ctv0> Ctv0list = new List<Ctv0>();
 
-                    foreach (var product in groups)
+                    foreach (var voucher in groups)
                     {
                         CtVlist.Add(new Ctv
                         {
                             Ma_DvCs = Ma_DvCs,
                             Stt = CreateStt.Cong_Stt(Ma_DvCs, connecString),
-                            Kieu_Ct = (product.Ma_Ct == "PN" || product.Ma_Ct == "CP" || product.Ma_Ct == "TL" || product.Ma_Ct == "PXDC" || product.Ma_Ct == "HD") ? "K" : ((product.Ma_Ct == "PXT") ? "V" : (product.Ma_Ct == "PXNVL") ? "N" : "T"),
-                            Nh_Ct = "PN,CP,TL,PNTP".IndexOf(product.Ma_Ct) != -1 ? "1" : "2",
-                            Ma_Ct = product.Ma_Ct.Substring(0, 2),
-                            Ngay_Ct = product.Ngay_Ct,
-                            So_Ct = product.So_Ct,
-                            Ma_HD = product.Ma_Hd,
-                            Ma_Dt = product.Ma_Dt,
-                            Ong_Ba = product.Ong_Ba,
-                            Dia_Chi = product.Dia_Chi,
-                            Dien_Giai0 = product.Dien_Giai,
-                            Ma_Bp = product.Ma_Bp,
-                            Ma_Nx = product.Ma_Nx,
-                            Ma_Km = product.Ma_Km,
-                            Ma_KhoN = product.Ma_KhoN,
-                            TTien_Nt = (product.Ma_Ct.Substring(0, 2) == "HD" || product.Ma_Ct.Substring(0, 2) == "TL") ? 0 : product.TongTienHang,
-                            TTien_Nt0 = product.TongTienHang + product.TongThue,
-                            TTien_Nt3 = product.TongThue,
-                            TTien_Nt2 = (product.Ma_Ct.Substring(0, 2) == "HD" || product.Ma_Ct.Substring(0, 2) == "TL") ? product.TongTienHang : 0,
-                            TTien_Nt4 = product.TongCk,
-                            TTien = (product.Ma_Ct.Substring(0, 2) == "HD" || product.Ma_Ct.Substring(0, 2) == "TL") ? 0 : product.TongTienHang,
-                            TTien0 = product.TongTienHang + product.TongThue,
-                            TTien3 = product.TongThue,
-                            TTien2 = (product.Ma_Ct.Substring(0, 2) == "HD" || product.Ma_Ct.Substring(0, 2) == "TL") ? product.TongTienHang : 0,
-                            TTien4 = product.TongCk,
+                            Kieu_Ct = (voucher.Ma_Ct == "PN" || voucher.Ma_Ct == "CP" || voucher.Ma_Ct == "TL" || voucher.Ma_Ct == "PXDC" || voucher.Ma_Ct == "HD") ? "K" : ((voucher.Ma_Ct == "PXT") ? "V" : (voucher.Ma_Ct == "PXNVL") ? "N" : "T"),
+                            Nh_Ct = "PN,CP,TL,PNTP".IndexOf(voucher.Ma_Ct) != -1 ? "1" : "2",
+                            Ma_Ct = voucher.Ma_Ct.Substring(0, 2),
+                            Ngay_Ct = voucher.Ngay_Ct,
+                            So_Ct = voucher.So_Ct,
+                            Ma_HD = voucher.Ma_Hd,
+                            Ma_Dt = voucher.Ma_Dt,
+                            Ong_Ba = voucher.Ong_Ba,
+                            Dia_Chi = voucher.Dia_Chi,
+                            Dien_Giai0 = voucher.Dien_Giai,
+                            Ma_Bp = voucher.Ma_Bp,
+                            Ma_Nx = voucher.Ma_Nx,
+                            Ma_Km = voucher.Ma_Km,
+                            Ma_KhoN = voucher.Ma_KhoN,
+                            TTien_Nt = (voucher.Ma_Ct.Substring(0, 2) == "HD" || voucher.Ma_Ct.Substring(0, 2) == "TL") ? 0 : voucher.TongTienHang,
+                            TTien_Nt0 = voucher.TongTienHang + voucher.TongThue,
+                            TTien_Nt3 = voucher.TongThue,
+                            TTien_Nt2 = (voucher.Ma_Ct.Substring(0, 2) == "HD" || voucher.Ma_Ct.Substring(0, 2) == "TL") ? voucher.TongTienHang : 0,
+                            TTien_Nt4 = voucher.TongCk,
+                            TTien = (voucher.Ma_Ct.Substring(0, 2) == "HD" || voucher.Ma_Ct.Substring(0, 2) == "TL") ? 0 : voucher.TongTienHang,
+                            TTien0 = voucher.TongTienHang + voucher.TongThue,
+                            TTien3 = voucher.TongThue,
+                            TTien2 = (voucher.Ma_Ct.Substring(0, 2) == "HD" || voucher.Ma_Ct.Substring(0, 2) == "TL") ? voucher.TongTienHang : 0,
+                            TTien4 = voucher.TongCk,
                             Gia_Thue = "K",
-                            Thue_GTGT = product.Thue_GTGT,
-                            Ma_Tte = product.Ma_Tte,
+                            Thue_GTGT = voucher.Thue_GTGT,
+                            Ma_Tte = voucher.Ma_Tte,
                             Loai_Ck = "1",
                             UserName = Name,
-                            Tk = (product.Ma_Ct.Substring(0, 2) == "HD" || product.Ma_Ct.Substring(0, 2) == "TL") ? "" : product.Tk,
-                            Tk2 = (product.Ma_Ct.Substring(0, 2) == "HD" || product.Ma_Ct.Substring(0, 2) == "TL") ? product.Tk : "",
-                            Tk3 = (product.Ma_Ct.Substring(0, 2) == "HD") ? product.Tk_Du_VAT : product.Tk_VAT,
-                            Tk_Du3 = (product.Ma_Ct.Substring(0, 2) == "HD") ? product.Tk_VAT : product.Tk_Du_VAT,
+                            Tk = (voucher.Ma_Ct.Substring(0, 2) == "HD" || voucher.Ma_Ct.Substring(0, 2) == "TL") ? "" : voucher.Tk,
+                            Tk2 = (voucher.Ma_Ct.Substring(0, 2) == "HD" || voucher.Ma_Ct.Substring(0, 2) == "TL") ? voucher.Tk : "",
+                            Tk3 = (voucher.Ma_Ct.Substring(0, 2) == "HD") ? voucher.Tk_Du_VAT : voucher.Tk_VAT,
+                            Tk_Du3 = (voucher.Ma_Ct.Substring(0, 2) == "HD") ? voucher.Tk_VAT : voucher.Tk_Du_VAT,
                             Tk4 = "",
-                            Ngay_Ct0 = product.Ngay_VAT,
-                            So_Ct0 = product.So_VAT,
-                            So_Seri0 = product.Ky_Hieu
+                            Ngay_Ct0 = voucher.Ngay_VAT,
+                            So_Ct0 = voucher.So_VAT,
+                            So_Seri0 = voucher.Ky_Hieu
                         });
                     }
                     foreach (var row in CtVlist)
@@ -214,8 +214,8 @@ namespace NorroLix
                         // Vouchers with zero or negative tax get only the header and its posting.
                         if (row.TTien3 > 0)
                         {
-                            List<CtVAT> Products = new List<CtVAT>();
-                            Products.Add(new CtVAT
+                            List<CtVAT> CtVATlist = new List<CtVAT>();
+                            CtVATlist.Add(new CtVAT
                             {
                                 Ma_DvCs = Ma_DvCs,
                                 Stt = row.Stt,
@@ -243,7 +243,7 @@ namespace NorroLix
                                 Loai_Vat = "1",
                                 UserName = Name
                             });
-                            foreach (var row1 in Products)
+                            foreach (var row1 in CtVATlist)
                             {
                                 // AddVAT also sets the VAT totals on any Ctk row with this Stt.
                                 // UpdateCtv then sets them on the Ctv header.
@@ -353,30 +353,30 @@ namespace NorroLix
                     List<Ctk> Ctklist = new List<Ctk>();
                     List<Ctk0> Ctk0list = new List<Ctk0>();
 
-                    foreach (var product in groups)
+                    foreach (var voucher in groups)
                     {
                         Ctklist.Add(new Ctk
                         {
                             Ma_DvCs = Ma_DvCs,
                             Stt = CreateStt.Cong_Stt(Ma_DvCs, connecString),
-                            Kieu_Ct = product.Kieu_Ct,
-                            Nh_Ct = product.Nh_Ct,
-                            Ma_Ct = product.Ma_Ct,
-                            Ngay_Ct = product.Ngay_Ct,
-                            So_Ct = product.So_Ct,
-                            Ma_Dt = product.Ma_Dt,
-                            Ong_Ba = product.Ong_Ba,
-                            Dia_Chi = product.Dia_Chi,
-                            Dien_Giai0 = product.Dien_Giai0,
-                            Ma_Tte = product.Ma_Tte,
-                            Ma_Hd = product.Ma_Hd,
-                            Ma_Bp = product.Ma_Bp,
-                            TTien_Nt = product.TTien_Nt,
-                            TTien = product.TTien,
+                            Kieu_Ct = voucher.Kieu_Ct,
+                            Nh_Ct = voucher.Nh_Ct,
+                            Ma_Ct = voucher.Ma_Ct,
+                            Ngay_Ct = voucher.Ngay_Ct,
+                            So_Ct = voucher.So_Ct,
+                            Ma_Dt = voucher.Ma_Dt,
+                            Ong_Ba = voucher.Ong_Ba,
+                            Dia_Chi = voucher.Dia_Chi,
+                            Dien_Giai0 = voucher.Dien_Giai0,
+                            Ma_Tte = voucher.Ma_Tte,
+                            Ma_Hd = voucher.Ma_Hd,
+                            Ma_Bp = voucher.Ma_Bp,
+                            TTien_Nt = voucher.TTien_Nt,
+                            TTien = voucher.TTien,
                             UserName = Name,
-                            Ngay_VAT = product.Ngay_VAT,
-                            So_VAT = product.So_VAT,
-                            Ky_Hieu = product.Ky_Hieu
+                            Ngay_VAT = voucher.Ngay_VAT,
+                            So_VAT = voucher.So_VAT,
+                            Ky_Hieu = voucher.Ky_Hieu
                         });
                     }
 
@@ -499,8 +499,8 @@ namespace NorroLix
                         }
                         if (Thue_Vat1 > 0)
                         {
-                            List<CtVAT> Products = new List<CtVAT>();
-                            Products.Add(new CtVAT
+                            List<CtVAT> CtVATlist = new List<CtVAT>();
+                            CtVATlist.Add(new CtVAT
                             {
                                 Ma_DvCs = Ma_DvCs,
                                 Stt = row.Stt,
@@ -528,7 +528,7 @@ namespace NorroLix
                                 Loai_Vat = "1",
                                 UserName = Name
                             });
-                            foreach (var row1 in Products)
+                            foreach (var row1 in CtVATlist)
                             {
                                 AddVAT(row1, connecString);
                             }
@@ -558,11 +558,11 @@ namespace NorroLix
         /// </summary>
         private static string AddTk_Du(List<Ctk0> x, string nc, string stt)
         {
-            var productNames =
-        from product in x
-        where product.Stt == stt && product.No_Co==nc
-        select product.Tk;
-            return productNames.First<string>();
+            var accounts =
+        from p in x
+        where p.Stt == stt && p.No_Co==nc
+        select p.Tk;
+            return accounts.First();
         }
         /// <summary>
         /// Saves one VAT record through CtVAT_Save with a zero id. Text goes through UtoTcvn before
