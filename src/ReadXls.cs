@@ -27,10 +27,8 @@ namespace NorroLix
                 //If user can select anykinds of extension, prevent let user hase select other that excell/excell2007
                 if (Extension.ToLower() == ".xls" || Extension.ToLower().Equals(".xlsx"))
                 {
-                    string FileName = "";
-                    FileName = file;
                     //set excell object must be excell for open that file
-                    var book = new ExcelQueryFactory(FileName);
+                    var book = new ExcelQueryFactory(file);
                     // The sheet must be named "telvimex". The whole sheet is loaded into memory once
                     // and reused by both the grouping and the per-voucher line queries.
                     IEnumerable<CtvExcell> sheet = from a in book.Worksheet<CtvExcell>("telvimex").ToList() select a;
@@ -319,10 +317,8 @@ namespace NorroLix
                 //If user can select anykinds of extension, prevent let user hase select other that excell/excell2007
                 if (Extension.ToLower() == ".xls" || Extension.ToLower().Equals(".xlsx"))
                 {
-                    string FileName = "";
-                    FileName = file;
                     //set excell object must be excell for open that file
-                    var book = new ExcelQueryFactory(FileName);
+                    var book = new ExcelQueryFactory(file);
                     IEnumerable<CtkExcell> sheet = from a in book.Worksheet<CtkExcell>("telvimex").ToList() select a;
 
                     // Each header gets both foreign-currency and local totals summed over its
@@ -667,10 +663,7 @@ namespace NorroLix
         public static string Gettype(string t, string Ma_Dt, string connecString)
         {
             string result ;
-            string data = "";
-            string[] TTDt;
-            data = Ten_Dt_Get(Ma_Dt, connecString);
-            TTDt = data.Split('|');
+            string[] TTDt = Ten_Dt_Get(Ma_Dt, connecString).Split('|');
             if (t=="1")
             {
                 result = ((TTDt[0] == "") || (TTDt[0] == null)) ? "" : TTDt[0];
@@ -784,10 +777,8 @@ namespace NorroLix
                 //If user can select anykinds of extension, prevent let user hase select other that excell/excell2007
                 if (Extension.ToLower() == ".xls" || Extension.ToLower().Equals(".xlsx"))
                 {
-                    string FileName = "";
-                    FileName = file;
                     //set excell object must be excell for open that file
-                    var book = new ExcelQueryFactory(FileName);
+                    var book = new ExcelQueryFactory(file);
                     var ct = (from a in book.Worksheet<Cdk>("telvimex") select a);
                     foreach (var row in ct)
                     {
@@ -815,10 +806,8 @@ namespace NorroLix
                 //If user can select anykinds of extension, prevent let user hase select other that excell/excell2007
                 if (Extension.ToLower() == ".xls" || Extension.ToLower().Equals(".xlsx"))
                 {
-                    string FileName = "";
-                    FileName = file;
                     //set excell object must be excell for open that file
-                    var book = new ExcelQueryFactory(FileName);
+                    var book = new ExcelQueryFactory(file);
                     var ct = (from a in book.Worksheet<CdNtxt>("telvimex") select a);
                     foreach (var row in ct)
                     {
@@ -846,10 +835,8 @@ namespace NorroLix
                 //If user can select anykinds of extension, prevent let user hase select other that excell/excell2007
                 if (Extension.ToLower() == ".xls" || Extension.ToLower().Equals(".xlsx"))
                 {
-                    string FileName = "";
-                    FileName = file;
                     //set excell object must be excell for open that file
-                    var book = new ExcelQueryFactory(FileName);
+                    var book = new ExcelQueryFactory(file);
                     var ct = (from a in book.Worksheet<DmDt>("telvimex") select a);
                     foreach (var row in ct)
                     {
@@ -877,10 +864,8 @@ namespace NorroLix
                 //If user can select anykinds of extension, prevent let user hase select other that excell/excell2007
                 if (Extension.ToLower() == ".xls" || Extension.ToLower().Equals(".xlsx"))
                 {
-                    string FileName = "";
-                    FileName = file;
                     //set excell object must be excell for open that file
-                    var book = new ExcelQueryFactory(FileName);
+                    var book = new ExcelQueryFactory(file);
                     var ct = (from a in book.Worksheet<DmVt>("telvimex") select a);
                     foreach (var row in ct)
                     {
